@@ -208,6 +208,20 @@ namespace FARRTunes
     }
 
     /// <summary>
+    /// The toolbar's button record as laid out in a 64-bit process; the six reserved bytes after
+    /// fsStyle are the padding before dwData.
+    /// </summary>
+    public struct TBBUTTON
+    {
+        public int iBitmap;
+        public int idCommand;
+        public byte fsState;
+        public byte fsStyle;
+        public long dwData;
+        public long iString;
+    }
+
+    /// <summary>
     /// Layout mirrors the shell's per-icon record, so field order and the two reserved fields must
     /// stay as declared for the byte copy to line up.
     /// </summary>
