@@ -28,7 +28,7 @@ namespace Example
             {
                 string group, path;
                 results[i].GetData(out group, out path);
-                Console.WriteLine((i + 1) + ". " + results[i].CaptionRaw + " | " + group + " | " + path);
+                Console.WriteLine((i + 1) + ". " + results[i].CaptionRaw + " | " + group + " | " + path + " | " + results[i].IconFilename);
             }
             if (args.Length < 2)
                 return;

@@ -47,8 +47,7 @@ namespace FARRTunes
         {
             IntPtr HTray = NativeMethods.FindWindow("Shell_TrayWnd", null);
             IntPtr hwndTrayNotifyWnd = NativeMethods.FindWindowEx(HTray, IntPtr.Zero, "TrayNotifyWnd", null);
-            IntPtr hwndSysPager = NativeMethods.FindWindowEx(hwndTrayNotifyWnd, IntPtr.Zero, "SysPager", null);
-            HTray = NativeMethods.FindWindowEx(hwndSysPager, IntPtr.Zero, "TrayClockWClass", null);
+            HTray = NativeMethods.FindWindowEx(hwndTrayNotifyWnd, IntPtr.Zero, "TrayClockWClass", null);
             return HTray;
         }
         /// <summary>

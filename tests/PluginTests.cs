@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using FARRCSharpSDK;
@@ -114,5 +115,35 @@ public class PluginTests
         Tray("TMainForm 10 20 300 400");
         RECT r = EnumTray.FARRWinPos();
         Assert.Equal(new[] { 10, 20, 300, 400 }, new[] { r.Left, r.Top, r.Right, r.Bottom });
+    }
+
+    [Fact]
+    public void ClockResultFollowsTheTrayIcons()
+    {
+        Tray("0x100 1 0x8001 0 ff0000 Volume");
+        List<ActionItem> results = plugin.Query("tray");
+        Assert.Equal(2, results.Count);
+        Assert.StartsWith("Clock: ", results[1].CaptionRaw);
+        Assert.NotEqual(IntPtr.Zero, EnumTray.GetTrayClock());
+        bool hide = true;
+        results[1].Execute(ref hide);
+        Assert.False(hide);
+    }
+
+    [Fact]
+    public void EachTrayResultHasItsIconInTemp()
+    {
+        Tray("0x100 1 0x8001 0 ff0000 Volume", "0x200 2 0x8002 0 0000ff Network");
+        List<ActionItem> results = plugin.Query("tray");
+        Color[] colours = { Color.FromArgb(255, 0, 0), Color.FromArgb(0, 0, 255) };
+        for (int i = 0; i < colours.Length; i++)
+        {
+            Assert.Equal(temp, Path.GetDirectoryName(results[i].IconFilename));
+            using (Bitmap icon = new Bitmap(results[i].IconFilename))
+            {
+                Assert.Equal(new Size(32, 32), icon.Size);
+                Assert.Equal(colours[i].ToArgb(), icon.GetPixel(16, 16).ToArgb());
+            }
+        }
     }
 }

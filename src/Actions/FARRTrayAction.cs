@@ -23,6 +23,7 @@ namespace FARRTunes.Actions
 
             this.trayData = trayData;
             this.m_TempPath = m_TempPath;
+            IconFilename = GetTrayIcon();
 
         }
 

@@ -39,6 +39,7 @@ namespace FARRTunes.Lists
                     if (ButtonData.button.fsState != 8)
                         Add(new Actions.FARRTrayAction(ButtonData, m_TempPath));
                 }
+                Add(new Actions.FARRTrayClockAction(EnumTray.GetTrayClock()));
                 // With more than nine entries, the launcher is told to show all results instead of
                 // truncating the list.
                 if (this.Count > 9) PluginBase.ExecuteFARRCommand("setshowallmode", "");

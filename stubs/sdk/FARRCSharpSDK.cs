@@ -111,6 +111,9 @@ namespace FARRPlugin
             this.caption = caption;
         }
 
+        /// <summary>The file of the result's icon, if it has one.</summary>
+        public string IconFilename { get; protected set; }
+
         public virtual string CaptionRaw { get { return caption; } }
 
         protected virtual void GetDataRaw(ref string Group, ref string PathItem)
