@@ -127,6 +127,7 @@ namespace FARRTunes
                 // The remote buffer is freed only after every button has been read. A size of zero
                 // is required with MEM_RELEASE.
                 NativeMethods.VirtualFreeEx(processHandle, pnt, UIntPtr.Zero, NativeMethods.MEM_RELEASE);
+                NativeMethods.CloseHandle(processHandle);
 
             }
             return DataToSend;
@@ -137,7 +138,9 @@ namespace FARRTunes
         /// </summary>
         public static Bitmap MakeIcon(TrayIconData ButtonData)
         {
-            Bitmap bmp = (Bitmap)Bitmap.FromHicon(ButtonData.traydata.hIcon).Clone();
+            Bitmap bmp;
+            using (Bitmap icon = Bitmap.FromHicon(ButtonData.traydata.hIcon))
+                bmp = (Bitmap)icon.Clone();
             NativeMethods.DestroyIcon(ButtonData.traydata.hIcon);
             return bmp;
         }

@@ -51,6 +51,8 @@ namespace FARRTunes.Actions
                 // The menu opens at the cursor. HideOnExecute stays false so the launcher does not
                 // close before an item is chosen.
                 CM.Show(Cursor.Position.X, Cursor.Position.Y);
+                // Once closed, the menu is disposed after the click has been handled.
+                CM.Closed += delegate { CM.BeginInvoke(new MethodInvoker(CM.Dispose)); };
                 HideOnExecute = false;
         }
 
@@ -88,9 +90,11 @@ namespace FARRTunes.Actions
 
             // MakeIcon destroys the icon handle, so this works once per action.
             Bitmap TrayIcon = EnumTray.MakeIcon(trayData);
-            TrayIcon = ResizeBitmap(TrayIcon, 32, 32);
+            using (Bitmap Original = TrayIcon)
+                TrayIcon = ResizeBitmap(Original, 32, 32);
 
             TrayIcon.Save(fileName3, ImageFormat.Bmp);
+            TrayIcon.Dispose();
             return fileName3;
         }
         private static void DeleteFile(string FileName)

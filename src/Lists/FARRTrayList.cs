@@ -34,9 +34,9 @@ namespace FARRTunes.Lists
             {
                 foreach (TrayIconData ButtonData in buttonData)
                 {
-                    // Buttons whose state equals 8 are skipped; per the plugin's purpose these are
-                    // hidden icons.
-                    if (ButtonData.button.fsState != 8)
+                    // Buttons whose state has the hidden bit (8) set are skipped; these are hidden
+                    // icons.
+                    if ((ButtonData.button.fsState & 8) == 0)
                         Add(new Actions.FARRTrayAction(ButtonData, m_TempPath));
                 }
                 Add(new Actions.FARRTrayClockAction(EnumTray.GetTrayClock()));

@@ -1,6 +1,7 @@
-/* Stand-in for the Windows kernel32.dll calls that reach into another process's memory, built as
- * libkernel32.so for Mono; not Windows. The shell of the user32 stand-in lives in this process, so
- * only this process opens, its handle is its id, and its "remote" memory is this process's own. */
+/* Stand-in for the Windows kernel32.dll calls that open another process and reach into its memory,
+ * built as libkernel32.so for Mono; not Windows. The shell of the user32 stand-in lives in this
+ * process, so only this process opens, its handle is its id, and its "remote" memory is this
+ * process's own. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -21,6 +22,11 @@ int ReadProcessMemory(intptr_t process, const void *address, void *buffer, size_
     memcpy(buffer, address, size);
     *read = size;
     return 1;
+}
+
+int CloseHandle(intptr_t handle)
+{
+    return handle == getpid();
 }
 
 int VirtualFreeEx(intptr_t process, void *address, size_t size, unsigned type)
