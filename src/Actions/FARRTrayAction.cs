@@ -89,8 +89,8 @@ namespace FARRTunes.Actions
             string fileName3 = fileName + ".ico";
 
             // MakeIcon destroys the icon handle, so this works once per action.
-            Bitmap TrayIcon = EnumTray.MakeIcon(trayData);
-            using (Bitmap Original = TrayIcon)
+            Bitmap TrayIcon;
+            using (Bitmap Original = EnumTray.MakeIcon(trayData))
                 TrayIcon = ResizeBitmap(Original, 32, 32);
 
             TrayIcon.Save(fileName3, ImageFormat.Bmp);
