@@ -56,9 +56,7 @@ namespace FARRTunes
         private static int GetTrayIconCount()
         {
             uint TB_BUTTONCOUNT = 0x418;
-            IntPtr iRet;
-            iRet = NativeMethods.SendMessage(_systray, TB_BUTTONCOUNT, IntPtr.Zero, IntPtr.Zero);
-            return (int)iRet;
+            return (int)NativeMethods.SendMessage(_systray, TB_BUTTONCOUNT, IntPtr.Zero, IntPtr.Zero);
         }
         /// <summary>
         /// TBBUTTON and the text live in the shell's address space, so one 4096-byte buffer is
@@ -79,7 +77,7 @@ namespace FARRTunes
             {
                 // One remote page is reused for every button, so each result must be read back
                 // before the next message overwrites it.
-                IntPtr pnt = NativeMethods.VirtualAllocEx(processHandle, IntPtr.Zero, new UIntPtr((uint)4096), NativeMethods.MEM_COMMIT, NativeMethods.PAGE_READWRITE);
+                IntPtr pnt = NativeMethods.VirtualAllocEx(processHandle, IntPtr.Zero, new UIntPtr(4096), NativeMethods.MEM_COMMIT, NativeMethods.PAGE_READWRITE);
                 int iTrayCount = TrayItemCount;
                 DataToSend = new TrayIconData[iTrayCount];
                 for (int i = 0; i < iTrayCount; i++)
@@ -91,8 +89,7 @@ namespace FARRTunes
                     {
                         IntPtr buttInMem = new IntPtr(buttInFix);
                         NativeMethods.SendMessage(_systray, NativeMethods.TB_GETBUTTON, new IntPtr(i), pnt);
-                        int rynads = 0;
-                        IntPtr nBytesRead = new IntPtr(&rynads);
+                        IntPtr nBytesRead;
                         if (NativeMethods.ReadProcessMemory(processHandle, pnt, buttInMem, new UIntPtr((uint)sizeof(TBBUTTON)), out nBytesRead))
                         {
                             // dwData points at the TRAYDATA record in the shell. This gives the
@@ -107,13 +104,13 @@ namespace FARRTunes
                             {
                                 // The command id selects the button. The return value is the text
                                 // length in characters, or -1 when there is none.
-                                int txtn = (int)NativeMethods.SendMessage(_systray, TB_GETBUTTONTEXTW, (IntPtr)DataToSend[i].button.idCommand, pnt);
+                                int textLength = (int)NativeMethods.SendMessage(_systray, TB_GETBUTTONTEXTW, (IntPtr)DataToSend[i].button.idCommand, pnt);
                                 
-                                if (txtn != -1)
+                                if (textLength != -1)
                                 {
                                     IntPtr ptrToDraw = new IntPtr(p);
                                     if (NativeMethods.ReadProcessMemory(processHandle, pnt, ptrToDraw, new UIntPtr(4096), out nBytesRead))
-                                        DataToSend[i].Text = Marshal.PtrToStringAuto(ptrToDraw, txtn);
+                                        DataToSend[i].Text = Marshal.PtrToStringAuto(ptrToDraw, textLength);
                                     else
                                         DataToSend[i].Text = "";
                                 }
@@ -190,8 +187,7 @@ namespace FARRTunes
         /// </summary>
         public static RECT FARRWinPos()
         {
-            IntPtr hwnd;
-            hwnd = NativeMethods.FindWindow("TMainForm", null);
+            IntPtr hwnd = NativeMethods.FindWindow("TMainForm", null);
             RECT r;
             NativeMethods.GetWindowRect(hwnd, out r);
             return r;
