@@ -17,12 +17,12 @@ namespace FARRTunes.Actions
 
         private TrayIconData trayData;
 
-        public FARRTrayAction(TrayIconData trayData, string m_TempPath)
+        public FARRTrayAction(TrayIconData trayData, string tempPath)
             : base(m_Shortcut, "")
         {
 
             this.trayData = trayData;
-            this.m_TempPath = m_TempPath;
+            m_TempPath = tempPath;
             IconFilename = GetTrayIcon();
 
         }
@@ -80,22 +80,21 @@ namespace FARRTunes.Actions
 
         /// <summary>
         /// Writes a 32x32 copy of the icon into the temp folder under a random name. The data is in
-        /// BMP format even though the name ends in ".ico", and the ".png" name is never written.
+        /// BMP format even though the name ends in ".ico".
         /// </summary>
         private string GetTrayIcon()
         {
             string fileName = Path.Combine(m_TempPath, Path.GetRandomFileName());
-            string fileName2 = fileName + ".png";
-            string fileName3 = fileName + ".ico";
+            string iconFileName = fileName + ".ico";
 
             // MakeIcon destroys the icon handle, so this works once per action.
             Bitmap TrayIcon;
             using (Bitmap Original = EnumTray.MakeIcon(trayData))
                 TrayIcon = ResizeBitmap(Original, 32, 32);
 
-            TrayIcon.Save(fileName3, ImageFormat.Bmp);
+            TrayIcon.Save(iconFileName, ImageFormat.Bmp);
             TrayIcon.Dispose();
-            return fileName3;
+            return iconFileName;
         }
         private static void DeleteFile(string FileName)
         {
@@ -107,7 +106,7 @@ namespace FARRTunes.Actions
         private Bitmap ResizeBitmap(Bitmap b, int nWidth, int nHeight)
     {
     Bitmap result = new Bitmap(nWidth, nHeight);
-    using (Graphics g = Graphics.FromImage((Image)result))
+    using (Graphics g = Graphics.FromImage(result))
        g.DrawImage(b, 0, 0, nWidth, nHeight);
 
          return result;
